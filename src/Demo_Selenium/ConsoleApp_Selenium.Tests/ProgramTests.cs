@@ -36,7 +36,11 @@ namespace ConsoleApp_Selenium.Tests
 
         public void Dispose()
         {
-            server?.Kill();
+            if (server != null)
+            {
+                server.Kill();
+                server.WaitForExit();
+            }
             Directory.Delete(folder, true);
         }
 

@@ -51,8 +51,9 @@ namespace ConsoleApp_Selenium.Tests
             Run("");
 
             Assert.Contains("<td>Record saved</td><td>Record saved</td><td>Pen</td><td>P01</td><td bgcolor='#8DDE84'>Pass</td>", Row("2"));
-            Assert.Contains("<td>Name is required</td><td>Name is required</td><td>&nbsp;</td><td>P02</td><td bgcolor='#8DDE84'>Pass</td>", Row("3"));
-            Assert.Contains("<td>Record saved</td><td>Code is required</td><td>Ink</td><td>&nbsp;</td><td bgcolor='#FFA07A'>Fail</td>", Row("4"));
+            Assert.Contains("<td>btnSearch</td><td>4</td><td>Report shown</td><td>&nbsp;</td>", Row("3"));
+            Assert.Contains("<td>Name is required</td><td>Name is required</td><td>&nbsp;</td><td>P02</td><td bgcolor='#8DDE84'>Pass</td>", Row("4"));
+            Assert.Contains("<td>Record saved</td><td>Code is required</td><td>Ink</td><td>&nbsp;</td><td bgcolor='#FFA07A'>Fail</td>", Row("5"));
             Assert.Equal(File.ReadAllText(Path.Combine(folder, "index.html")), "<html>" + File.ReadAllText(Path.Combine(folder, "Test_data1_Results.xls")) + "</html>");
             Assert.Equal("Fail", File.ReadAllText(Path.Combine(folder, "output.txt")));
         }
@@ -64,8 +65,8 @@ namespace ConsoleApp_Selenium.Tests
             Run("2,3");
 
             Assert.Contains("<td bgcolor='#8DDE84'>Pass</td>", Row("2"));
-            Assert.DoesNotContain("Pass", Row("3"));
-            Assert.DoesNotContain("Fail", Row("4"));
+            Assert.DoesNotContain("Pass", Row("4"));
+            Assert.DoesNotContain("Fail", Row("5"));
             Assert.False(File.Exists(Path.Combine(folder, "output.txt")));
         }
 

@@ -195,7 +195,7 @@ namespace ConsoleApp_Selenium
                     {
                         //To click on Module click
                         System.Threading.Thread.Sleep(2000);
-                        driver.FindElement(By.Id(dtcommon.Rows[k]["Action"].ToString())).Click();
+                        driver.FindElement(By.Id(TestCases.Rows[k]["Action"].ToString())).Click();
 
 
                     }
@@ -207,9 +207,9 @@ namespace ConsoleApp_Selenium
                     if (driver.FindElement(By.Id("lblError")).Text.ToLower() == TestCases.Rows[j]["ExpectedOutput"].ToString().ToLower())
                     {
                         Console.WriteLine("Pass" + TestCases.Rows[j]["ExpectedOutput"].ToString());
-                        dtcommon.Rows[j]["ActualOutput"] = driver.FindElement(By.Id("lblError")).Text;
-                        dtcommon.Rows[j]["Status"] = "Pass";
-                        dtcommon.Rows[j]["Time"] = DateTime.Now.ToString();
+                        result[j]["ActualOutput"] = driver.FindElement(By.Id("lblError")).Text;
+                        result[j]["Status"] = "Pass";
+                        result[j]["Time"] = DateTime.Now.ToString();
                     }
 
                     else
@@ -218,10 +218,10 @@ namespace ConsoleApp_Selenium
                         {
                             Console.WriteLine("Fail" + TestCases.Rows[j]["ExpectedOutput"].ToString());
 
-                            dtcommon.Rows[j]["ActualOutput"] = driver.FindElement(By.Id("lblError")).Text;
-                            dtcommon.Rows[j]["Status"] = "Fail";
+                            result[j]["ActualOutput"] = driver.FindElement(By.Id("lblError")).Text;
+                            result[j]["Status"] = "Fail";
 
-                            dtcommon.Rows[j]["Time"] = DateTime.Now.ToString();
+                            result[j]["Time"] = DateTime.Now.ToString();
 
 
                             Console.WriteLine("Fail");
@@ -230,10 +230,10 @@ namespace ConsoleApp_Selenium
                         }
                         catch (Exception e)
                         {
-                            dtcommon.Rows[j]["ActualOutput"] = driver.FindElement(By.Id("lblError")).Text;
-                            dtcommon.Rows[j]["Status"] = "Fail";
+                            result[j]["ActualOutput"] = driver.FindElement(By.Id("lblError")).Text;
+                            result[j]["Status"] = "Fail";
 
-                            dtcommon.Rows[j]["Time"] = DateTime.Now.ToString();
+                            result[j]["Time"] = DateTime.Now.ToString();
 
 
                             Console.WriteLine("Fail");

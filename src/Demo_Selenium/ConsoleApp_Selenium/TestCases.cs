@@ -149,8 +149,7 @@ namespace ConsoleApp_Selenium
 
                 //To Filter the Datatable according to Module
                 DataRow[] result = dtcommon.Select("Module='Masters'");
-                DataTable TestCases = new DataTable();
-                TestCases = dtcommon.Copy();
+                DataTable TestCases = dtcommon.Copy();
                 TestCases.Clear();
 
                 for (int i = 0; i < result.Length; i++)
@@ -159,7 +158,7 @@ namespace ConsoleApp_Selenium
                 }
                 //End
 
-                if (TestcaseNo.ToString() == "")
+                if (TestcaseNo == "")
                 {
                     i1 = 1;
                     i2 = TestCases.Rows.Count;
@@ -174,17 +173,10 @@ namespace ConsoleApp_Selenium
 
                 for (int k = i1; k < i2; k++)
                 {
-                    Actions Action = new Actions(driver);
-
-                    //Geting the ExpectedOutput row from Excel
-                    DataTable dtTemp = new DataTable();
-                    dtTemp = TestCases.Copy();
-
                     //Select all data fields
                     for (int i = 6; i < Convert.ToInt32(TestCases.Rows[k]["Columns"]) + 4; i++)
                     {
-                        string Testinput = dtTemp.Rows[0][i].ToString();
-                        string TestId = TestCases.Rows[k]["SrNo"].ToString();
+                        string Testinput = TestCases.Rows[0][i].ToString();
 
                         driver.FindElement(By.Id(Testinput)).Clear();
                         j = k;
@@ -281,8 +273,7 @@ namespace ConsoleApp_Selenium
                 }
 
                 DataRow[] result = dtcommonConfig.Select("[Config Remakrs]='Admin'");
-                DataTable TestCases = new DataTable();
-                TestCases = dtcommonConfig.Copy();
+                DataTable TestCases = dtcommonConfig.Copy();
                 TestCases.Clear();
 
                 for (int i = 0; i < result.Length; i++)
